@@ -506,7 +506,6 @@ namespace BoltReporter
             tableLayoutNwsContact.Controls.Add(lblNwsPhoneValue, 1, 1);
             tableLayoutNwsContact.Controls.Add(lblNwsNoteLabel, 0, 2);
             tableLayoutNwsContact.Controls.Add(lblNwsNoteValue, 1, 2);
-            tableLayoutNwsContact.Dock = System.Windows.Forms.DockStyle.Fill;
             tableLayoutNwsContact.Location = new System.Drawing.Point(10, 22);
             tableLayoutNwsContact.Name = "tableLayoutNwsContact";
             tableLayoutNwsContact.RowCount = 3;
@@ -603,7 +602,6 @@ namespace BoltReporter
             tableLayoutAccount.Controls.Add(lblAccountUsernameValue, 1, 0);
             tableLayoutAccount.Controls.Add(lblAccountLatLonLabel, 0, 1);
             tableLayoutAccount.Controls.Add(lnkLatLonValue, 1, 1);
-            tableLayoutAccount.Dock = System.Windows.Forms.DockStyle.Fill;
             tableLayoutAccount.Location = new System.Drawing.Point(10, 22);
             tableLayoutAccount.Name = "tableLayoutAccount";
             tableLayoutAccount.RowCount = 2;

@@ -153,6 +153,10 @@ namespace BoltReporter
             // Only the height changes. The width is read first and passed back in so that toggling
             // the log never resizes the window horizontally.
             ClientSize = new Size(width, _isLogVisible ? _logExpandedClientHeight : _logCollapsedClientHeight);
+            // Mono does not move a hidden anchored control when the window resizes, so the update
+            // link is put back on the copyright line, in front of Mono's taller contact box.
+            lnkUpdateAvailable.Top = lblCopyright.Top;
+            lnkUpdateAvailable.BringToFront();
             btnToggleLog.Text = _isLogVisible ? "Hide Log" : "Show Log";
         }
 
