@@ -32,7 +32,7 @@ public static class NmeaParser
         // A=Active (有効), V=Void (無効)
         if (parts[2] != "A")
         {
-            return null;
+            return new GpsData { IsValid = false };
         }
 
         // Any number that fails to parse throws, and the catch turns the whole sentence into null
@@ -103,7 +103,7 @@ public static class NmeaParser
         // Fix quality: 0=無効
         if (parts[6] == "0")
         {
-            return null;
+            return new GpsData { IsValid = false };
         }
 
         try
