@@ -1234,6 +1234,8 @@ namespace BoltReporter
                     {
                         components.Dispose();
                     }
+                    // Mono's NotifyIcon does not join the container, and its finalizer crashes at exit.
+                    notifyIcon.Dispose();
                 }
                 base.Dispose(disposing);
             }
