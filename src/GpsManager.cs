@@ -184,7 +184,16 @@ public class GpsManager : IDisposable
 
                 var client = new TcpClient();
                 client.NoDelay = true;
-                await client.ConnectAsync(_tcpHost, _tcpPort, ct);
+                try
+                {
+                    await client.ConnectAsync(_tcpHost, _tcpPort, ct);
+                }
+                catch
+                {
+                    // A failed attempt is not in the fields yet, so ClosePort would not release it.
+                    client.Dispose();
+                    throw;
+                }
 
                 // The fields are assigned only after ConnectAsync succeeds, so IsConnected stays
                 // false while a connection attempt is in progress.

@@ -1,5 +1,7 @@
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace BoltReporter.Tests;
@@ -80,6 +82,31 @@ public class GpsManagerTests
         Assert.True(Wait.Until(() => connected.Count() == 3, 8000));
         Assert.Equal(new[] { true, false, true }, connected);
         Assert.Contains(log, line => line.Contains("TCP NMEA peer closed the connection."));
+    }
+
+    [Fact]
+    public void FailedConnectAttemptsReleaseTheirSockets()
+    {
+        // A port whose listener is gone refuses every attempt at once.
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var log = new ConcurrentQueue<string>();
+        using var gps = new GpsManager();
+        gps.OnLog += log.Enqueue;
+        // The process's open descriptors, as Linux lists them; each leaked socket holds one.
+        int before = Directory.GetFileSystemEntries("/proc/self/fd").Length;
+
+        for (int attempt = 1; attempt <= 40; attempt++)
+        {
+            gps.Start(GpsConnectionType.Tcp, "", "127.0.0.1", port);
+            Assert.True(Wait.Until(() => log.Count(line => line.Contains("Failed to connect")) == attempt));
+            gps.Stop();
+        }
+
+        int leaked = Directory.GetFileSystemEntries("/proc/self/fd").Length - before;
+        Assert.True(leaked < 10, $"{leaked} more open handles after 40 refused attempts");
     }
 
     [Fact]
