@@ -120,6 +120,9 @@ namespace BoltReporter
             Microsoft.Win32.SystemEvents.PowerModeChanged += OnPowerModeChanged;
             
             Log("Bolt Reporter initialized");
+            // The handle is made on this thread first, so a fetch that ends before the window is
+            // shown still sees InvokeRequired and hands its results back here.
+            CreateHandle();
             RefreshBoltStatusAsync();
             CheckForUpdatesAsync();
         }
