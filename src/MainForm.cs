@@ -899,18 +899,18 @@ namespace BoltReporter
                 return;
             }
 
-            lblAccountUsernameValue.Text = w(status?.Username);
+            lblAccountUsernameValue.Text = ValueOrPlaceholder(status?.Username);
             UpdateLatLonDisplay(status?.Latitude, status?.Longitude);
-            lblNwsOfficeValue.Text = w(status?.NwsOffice);
-            lblNwsPhoneValue.Text = w(status?.PhoneNumber);
-            lblNwsNoteValue.Text = w(status?.PhoneNote);
+            lblNwsOfficeValue.Text = ValueOrPlaceholder(status?.NwsOffice);
+            lblNwsPhoneValue.Text = ValueOrPlaceholder(status?.PhoneNumber);
+            lblNwsNoteValue.Text = ValueOrPlaceholder(status?.PhoneNote);
         }
 
         /// <summary>
         /// Turns a blank or null value into "—" and trims anything else. Callers compare against
-        /// w(null) to detect the placeholder.
+        /// ValueOrPlaceholder(null) to detect the placeholder.
         /// </summary>
-        internal static string w(string value)
+        internal static string ValueOrPlaceholder(string value)
         {
             if (!string.IsNullOrWhiteSpace(value))
             {
@@ -927,7 +927,7 @@ namespace BoltReporter
 
             if (latitudeDisplay == null && longitudeDisplay == null)
             {
-                _latLonDisplayText = w(null);
+                _latLonDisplayText = ValueOrPlaceholder(null);
                 _latLonClipboardText = null;
                 lnkLatLonValue.Text = _latLonDisplayText;
                 lnkLatLonValue.Enabled = false;
@@ -962,7 +962,7 @@ namespace BoltReporter
         private void LatLonCopyTimerOnTick(object sender, EventArgs e)
         {
             _latLonCopyTimer.Stop();
-            lnkLatLonValue.Text = _latLonDisplayText ?? w(null);
+            lnkLatLonValue.Text = _latLonDisplayText ?? ValueOrPlaceholder(null);
         }
 
         private void lnkLatLonValue_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -976,7 +976,7 @@ namespace BoltReporter
             {
                 string textToCopy = _latLonClipboardText ?? _latLonDisplayText;
                 // Nothing is copied when only the placeholder dash is available.
-                if (string.IsNullOrWhiteSpace(textToCopy) || textToCopy == w(null))
+                if (string.IsNullOrWhiteSpace(textToCopy) || textToCopy == ValueOrPlaceholder(null))
                 {
                     return;
                 }
