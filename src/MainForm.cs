@@ -200,20 +200,19 @@ namespace BoltReporter
 
         private void SetCopyrightNotice()
         {
-            var version = _appVersion;
             int year = DateTime.Now.Year;
             string versionString;
-            if (version != null)
+            if (_appVersion != null)
             {
                 // Build is -1 when the version has only two parts. In that case the third
                 // component is omitted, giving for example "v1.2" rather than "v1.2.-1".
-                if (version.Build >= 0)
+                if (_appVersion.Build >= 0)
                 {
-                    versionString = $"v{version.Major}.{version.Minor}.{version.Build}";
+                    versionString = $"v{_appVersion.Major}.{_appVersion.Minor}.{_appVersion.Build}";
                 }
                 else
                 {
-                    versionString = $"v{version.Major}.{version.Minor}";
+                    versionString = $"v{_appVersion.Major}.{_appVersion.Minor}";
                 }
             }
             else
